@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class OnlineGameplayReconnectController : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    public static OnlineGameplayReconnectController ShowPopup()
+    {
+        OnlineGameplayReconnectController prefab = UniGOFunc.InstantiatePopupAdsSize<OnlineGameplayReconnectController>("Reconnect Popup");
+
+        return prefab;
+    }
+}
