@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using socketplugin;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class FOnFriendCountdown {
     public class PlayerAddScoreInformation {
@@ -19,96 +23,83 @@ public static class FOnFriendCountdown {
 
     public class CountdownStartInformation {
         public float latency;
+        public float duration;
     }
 
     public class CountdownFinishInformation {
         public OnlineFriendCommunicateGameplayController.GameOverInformation gameOverType;
     }
 
-    public static void StartGame (object receiveObject, 
-            System.Action<CountdownStartInformation> onStart, ref System.Action<PlayerAddScoreInformation> playerTotalScore, 
-            ref System.Action<PlayerHealthInformation> playerHealth, 
-            ref System.Action<PlayerItemInformation> playerItem,
-            
-            System.Action<PlayerAddScoreInformation> competitorTotalScore, 
-            System.Action<PlayerHealthInformation> competitorHealth, 
-            System.Action<PlayerItemInformation> competitorItem, 
-            
-            System.Action<CountdownFinishInformation> onFinish, 
-
-            ref System.Action playerExit, 
-            System.Action competitorExit,
-            ref System.Action release) {
+    public static void StartGame(
+        object receiveObject,
+        Action<CountdownStartInformation> onStart, 
+        //玩家调用的事件
+        ref Action<PlayerAddScoreInformation> playerTotalScore,
+        ref Action<PlayerHealthInformation> playerHealth,
+        ref Action<PlayerItemInformation> playerItem,
+        //对手调用的事件
+        Action<PlayerAddScoreInformation> competitorTotalScore,
+        Action<PlayerHealthInformation> competitorHealth,
+        Action<PlayerItemInformation> competitorItem,
+        //游戏结束
+        Action<CountdownFinishInformation> onFinish,
+        //玩家退出
+        ref Action playerExit,
+        //对手退出
+        Action competitorExit,
+        //游戏触发下的所有事件结束，无论对手和玩家是否获胜
+        ref Action release) {
 
         float pairedLatency = Mathf.Max(Time.realtimeSinceStartup - OnlineFriendLoadingCommunicate.pairedInformation.pairedRealTime, 0);
 
-        onStart(new CountdownStartInformation(){
-                latency = 
-                    Mathf.Max((float) OnlineFriendLoadingCommunicate.pairedInformation.lagTime + pairedLatency - OnlineFriendLoadingCommunicate.loadSceneDelayStandardTime, 0)
-            });
+        // onStart runs synchronously, before any network handlers are subscribed.
+        onStart(new CountdownStartInformation {
+            latency = 
+                Mathf.Max((float) OnlineFriendLoadingCommunicate.pairedInformation.lagTime + pairedLatency - OnlineFriendLoadingCommunicate.loadSceneDelayStandardTime, 0),
+            duration = FOnCoreStat.CoreStats.getDurationCountdown()
+        });
 
-        playerTotalScore += (PlayerAddScoreInformation info)=>{
+        // The ref delegates are assigned with =, which discards the caller's values. Callers must
+        // add their own handlers after this call.
+        playerTotalScore = (info) => {
+            //score
             OnlineFriendCommunicateGameplayController.i.PutScore(info.score, info.scoreID);
         };
-
-        playerHealth += (PlayerHealthInformation info)=>{
-            OnlineFriendCommunicateGameplayController.i.Behit(info.healthChangeType, info.currentHealth);
+        // Only score is sent in this mode; health and item changes stay local.
+        playerHealth = (info) => {
+        };
+        playerItem = (info) => {
         };
 
-        playerItem += (PlayerItemInformation info)=>{
-            OnlineFriendCommunicateGameplayController.i.Usingitem(info.itemID, info.health);
-        };
-
-        var receiveScore = new OCAction<int, byte>{
-            obj = receiveObject,
-            action = (int score, byte scoreID)=>{
-                competitorTotalScore(new PlayerAddScoreInformation(){score=score, scoreID=scoreID});
-            }
-        };
+        // Only score and game-over messages are subscribed here. competitorHealth and
+        // competitorItem are never invoked by this method.
+        OCAction<int, byte> receiveScore = new OCAction<int, byte>{action = (score, scoreID) => {
+            competitorTotalScore(new PlayerAddScoreInformation {
+                score = score,
+                scoreID = scoreID
+            });
+        }, obj = receiveObject};
         OnlineFriendCommunicateGameplayController.i.onDoneGetScore.Add(receiveScore);
 
-        var receiveEnemyBeHit = new OCAction<double, byte>{
-            obj = receiveObject,
-            action = (double health, byte damageType)=>{
-                competitorHealth(new PlayerHealthInformation(){currentHealth = (float) health, healthChangeType = damageType});
-            }
-        };
-        OnlineFriendCommunicateGameplayController.i.onDoneBeHit.Add(receiveEnemyBeHit);
-
-        var receiveEnemeUseItem = new OCAction<byte, double>{
-            obj = receiveObject,
-            action = (byte itemID, double health)=>{
-                competitorItem(new PlayerItemInformation(){itemID=itemID, health=(float) health});
-            }
-        };
-        OnlineFriendCommunicateGameplayController.i.onDoneUsingItemSupportEnemy.Add(receiveEnemeUseItem);
-
-        var receiveFinish = new OCAction<OnlineFriendCommunicateGameplayController.GameOverInformation>{
-            obj = receiveObject,
-            action = (OnlineFriendCommunicateGameplayController.GameOverInformation gameOverType)=>{
-                onFinish(new CountdownFinishInformation(){gameOverType = gameOverType});
-            }
-        };
+        OCAction<OnlineFriendCommunicateGameplayController.GameOverInformation> receiveFinish = new OCAction<OnlineFriendCommunicateGameplayController.GameOverInformation>{action = (gameOverType) => {
+            onFinish(new CountdownFinishInformation {
+                gameOverType = gameOverType
+            });
+        }, obj = receiveObject};
         OnlineFriendCommunicateGameplayController.i.onGameOver.Add(receiveFinish);
 
-
-
-        System.Action releaseConnection = () => {
-            OnlineFriendCommunicateGameplayController.i.onDoneGetScore.Remove(receiveScore);
-            OnlineFriendCommunicateGameplayController.i.onDoneBeHit.Remove(receiveEnemyBeHit);
-            OnlineFriendCommunicateGameplayController.i.onDoneUsingItemSupportEnemy.Remove(receiveEnemeUseItem);
+        Action releaseConnection = () => {
             OnlineFriendCommunicateGameplayController.i.onGameOver.Remove(receiveFinish);
+            OnlineFriendCommunicateGameplayController.i.onDoneGetScore.Remove(receiveScore);
         };
-
-        receiveFinish.action += (OnlineFriendCommunicateGameplayController.GameOverInformation gameOverType)=>{
+        // Added after onFinish, so unsubscribing happens once the finish callback has run.
+        receiveFinish.action += type => releaseConnection();
+        playerExit = () => {
             releaseConnection();
         };
-
-        playerExit += ()=>{
-            releaseConnection();
-        };
-
-        release += ()=>{
+        // Matches playerExit. Running both is harmless because removing a handler that is already
+        // gone does nothing.
+        release = () => {
             releaseConnection();
         };
     }

@@ -42,8 +42,8 @@ public static class FOnSurvival {
 		float realTime = Mathf.Max(Time.realtimeSinceStartup - OnlineLoadingCommunicate.pairedInformation.pairedRealTime, 0);
 
 		//1Sync with the other side
-		onStart(new SurvivalStartInformation{	latency = Mathf.Max(OnlineLoadingCommunicate.pairedInformation.lagTime + realTime -	OnlineLoadingCommunicate.loadSceneDelayStandardTime, 0)});
-		onStart(new SurvivalStartInformation{	latency = OnlineLoadingCommunicate.pairedInformation.lagTime																		});
+		onStart(new SurvivalStartInformation{	latency = Mathf.Max((float)OnlineLoadingCommunicate.pairedInformation.lagTime + realTime -	OnlineLoadingCommunicate.loadSceneDelayStandardTime, 0)});
+		onStart(new SurvivalStartInformation{	latency = (float)OnlineLoadingCommunicate.pairedInformation.lagTime																		});
 
 		//2Send data to each other
 		playerTotalScore += (info)	=> { OnlineCommunicateGameplayController.i.PutScore(info.score, info.scoreID); };

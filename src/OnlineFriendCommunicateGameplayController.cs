@@ -98,7 +98,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
             // Handlers are invoked from a snapshot copy. This lets a handler remove itself from
             // the list (releaseConnection does this) without breaking the enumeration.
             foreach (OCAction<int, byte> action in onDoneGetScore.ToArray()) {
-                action(score, idscore);
+                action.Invoke(score, idscore);
             }
         });
     }
@@ -106,7 +106,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
         OnlineCommunicateLoginController.Reconnected();
         ExecuteOnMainThread.Enqueue(() => {
             foreach (OCAction<byte, double> action in onDoneUsingItemSupportEnemy.ToArray()) {
-                action(item, heath);
+                action.Invoke(item, heath);
             }
         });
     }
@@ -114,7 +114,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
         OnlineCommunicateLoginController.Reconnected();
         ExecuteOnMainThread.Enqueue(() => {
             foreach (OCAction<double, byte> action in onDoneBeHit.ToArray()) {
-                action(heath, iddamage);
+                action.Invoke(heath, iddamage);
             }
         });
     }
@@ -130,7 +130,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
             // gives a loss at 30 to 45.
             int min = Mathf.Min(player1, player2), max = Mathf.Max(player1, player2);
             foreach (OCAction<GameOverInformation> action in onGameOver.ToArray()) {
-                action(new GameOverInformation {
+                action.Invoke(new GameOverInformation {
                     Type = Player1 ? GameOverType.win : GameOverType.lose,
                     PlayerScore = Player1 ? max : min,
                     CompetitorScore = Player1 ? min : max
@@ -143,7 +143,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
         ExecuteOnMainThread.Enqueue(() => {
             // A draw passes both scores through in the order the server sends them.
             foreach (OCAction<GameOverInformation> action in onGameOver.ToArray()) {
-                action(new GameOverInformation {
+                action.Invoke(new GameOverInformation {
                     Type = GameOverType.draw,
                     PlayerScore = player1,
                     CompetitorScore = player2
@@ -156,7 +156,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
         ExecuteOnMainThread.Enqueue(() => {
             // Reports zero for both scores. The summary screen returns early for this type.
             foreach (OCAction<GameOverInformation> action in onGameOver.ToArray()) {
-                action(new GameOverInformation {
+                action.Invoke(new GameOverInformation {
                     Type = GameOverType.unavailabe,
                     PlayerScore = 0,
                     CompetitorScore = 0
@@ -168,7 +168,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
         OnlineCommunicateLoginController.Reconnected();
         ExecuteOnMainThread.Enqueue(() => {
             foreach (OCAction<string> action in onDoneChat.ToArray()) {
-                action(str);
+                action.Invoke(str);
             }
         });
     }

@@ -3,6 +3,7 @@ using UnityEngine;
 public class OnlineLoadingCommunicate : MonoBehaviour
 {
     public static byte mode;
+    public static class GameMode { public const byte countdown = 1, survival = 2; }
     public static long betCoin;
     public static FOnFindCompetitor.PairedInformation pairedInformation;
     public static FOnFindCompetitor.FindCompetitorInformation playerInfo;

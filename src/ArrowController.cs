@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// An arrow in flight.
+/// </summary>
+public class ArrowController : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static class VibrateButtonController {
+    public static void Vibrate () {
+        Handheld.Vibrate();
+    }
+}
