@@ -37,6 +37,9 @@ public class OnlineFriendLoadingCommunicate : MonoBehaviour
 
         System.Action<FOnFriendJoinRoom.PairedInformation> onJoined = (FOnFriendJoinRoom.PairedInformation info) =>
         {
+            // The pairing time is taken on arrival, as OnlineCommunicateLoginController does for
+            // a searched match; the match's start latency is measured from it.
+            info.pairedRealTime = Time.realtimeSinceStartup;
             pairedInformation = info;
             OnlineLoadingCommunicate.pairedInformation = new FOnFindCompetitor.PairedInformation()
             {

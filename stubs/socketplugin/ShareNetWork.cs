@@ -26,6 +26,8 @@ namespace socketplugin
         static readonly object connectionLock = new object();
         static TcpClient client;
         static Stream stream;
+        static string lastHost;
+        static int lastPort;
 
         /// <summary>
         /// Opens the connection (closing an earlier one) and starts the reader thread. False when
@@ -34,6 +36,8 @@ namespace socketplugin
         public static bool connect(string host, int port)
         {
             close();
+            lastHost = host;
+            lastPort = port;
             TcpClient newClient = new TcpClient();
             try
             {
@@ -69,6 +73,19 @@ namespace socketplugin
                 client = null;
                 stream = null;
             }
+        }
+
+        /// <summary>
+        /// An initialize made while the connection is lost opens it again to the last address, as
+        /// a fresh connect does.
+        /// </summary>
+        internal static void reconnectIfLost()
+        {
+            bool lost;
+            lock (connectionLock)
+                lost = stream == null;
+            if (lost && lastHost != null)
+                connect(lastHost, lastPort);
         }
 
         /// <summary>Writes one JSON line; dropped when not connected.</summary>
@@ -114,6 +131,16 @@ namespace socketplugin
             catch (IOException) { }
             catch (ObjectDisposedException) { }
             catch (SocketException) { }
+            // The connection is gone: later calls are dropped until a new connect.
+            lock (connectionLock)
+            {
+                if (stream == source)
+                {
+                    client.Dispose();
+                    client = null;
+                    stream = null;
+                }
+            }
         }
 
         static void dispatch(JsonElement message)
@@ -235,6 +262,7 @@ namespace socketplugin
         public void callinitialize(connectListener listener)
         {
             connectListener = listener;
+            ShareNetWork.reconnectIfLost();
             send("callinitialize");
         }
 
