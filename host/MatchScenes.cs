@@ -94,23 +94,9 @@ namespace Host
             barrier.AddComponent<Animator>();
             SceneKit.Set(scene, "barrierPanel", barrier.transform);
 
-            // The player: a hidden template the controller copies for each life. Its archer is built
-            // by the StickmanUpdater; the drag console beside it reports the archer's death.
-            Transform player = SceneKit.Obj("Player", canvas, false).transform;
-            var stickman = SceneKit.Make<StickmanUpdater>("Stickman", player);
-            stickman.gameObject.layer = LayerMask.NameToLayer("StickmanA");
-            SceneKit.Make<DragConsoleController>("Drag Console", player);
-            SceneKit.Obj("StickmanMovePoint", player).transform.localPosition = new Vector3(0, 300, 0);
-            SceneKit.Set(scene, "playerPrefab", player);
-
-            // The enemy spawner with its two spawn places, and the two places that replace it when
-            // two enemies come.
-            Transform spawner = SceneKit.Make<AutomaticSpawnController>("Automatic Spawn", canvas).transform;
-            SceneKit.Obj("Stickman Spawn Bonus", spawner);
-            SceneKit.Obj("Bad Stickman Shower", spawner);
-            Transform two = SceneKit.Obj("TwoAutomaticStickman", canvas).transform;
-            SceneKit.Obj("Static Stickman", two).transform.localPosition = new Vector3(400, 0, 0);
-            SceneKit.Obj("Movable Stickman", two).transform.localPosition = new Vector3(250, 0, 0);
+            // The player's hidden template, the enemy spawner and the two places that replace it,
+            // as in the practice match.
+            SceneKit.Set(scene, "playerPrefab", MenuScenes.PracticeMatch(canvas));
 
             // The chat: replaced on Awake by the layout for the player's hand.
             var chat = SceneKit.Make<OnlineChatUIUpdate>("Chat", canvas);

@@ -193,7 +193,7 @@ namespace Host
         // The practice match: the hidden player template (its archer is built by the
         // StickmanUpdater; the drag console beside it reports the archer's death), the enemy
         // spawner with its two spawn places, and the two places that replace it at score 20.
-        static Transform PracticeMatch(Transform canvas)
+        internal static Transform PracticeMatch(Transform canvas)
         {
             Transform player = SceneKit.Obj("Player", canvas, false).transform;
             SceneKit.Make<StickmanUpdater>("Stickman", player).gameObject.layer = LayerMask.NameToLayer("StickmanA");

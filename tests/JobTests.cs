@@ -263,14 +263,24 @@ public class JobTests
     [Fact]
     public void SmallViewParts()
     {
-        using var play = new Play(withServer: false);
-        ChangeText change = Host.SceneKit.Make<ChangeText>("Change");
-        change.text = Host.SceneKit.Label("Label", change.transform, "5");
-        change.addValue(3);
-        Assert.Equal("8", change.text.text);
-        LoadingController loading = Host.SceneKit.Make<LoadingController>("Loading");
-        loading.Image = Host.SceneKit.Make<UnityEngine.UI.Image>("Fill", loading.transform);
+        using var play = new Play();
+        using var rival = new Opponent(play.Server);
+        play.LogIn();
+        Play.Find<OnlineSelectModeController>().Countdown();
+        Play.Find<OnlineSelectBetController>().singleButton();
+        play.Until(() => Play.Scene == "Loading", "the loading scene");
         play.Step(15, 0.5f);
-        Assert.InRange(loading.Image.fillAmount, 0.45f, 0.55f);
+        Assert.InRange(Play.Find<LoadingController>().Image.fillAmount, 0.45f, 0.55f);
+        rival.Join(OnlineLoadingCommunicate.GameMode.countdown);
+        play.Until(() => Play.Scene == "Countdown", "the match");
+        ChangeText count = Play.All<ChangeText>().Single();
+        count.changeText("3");
+        count.addValue(-1);
+        Assert.Equal("2", count.text.text);
+        ScoreViewHealthController health = OnlineCountdownSceneController.instance.scoreView.playerHealth;
+        health.setHealth(0);
+        Assert.Equal(0, health.topImage.fillAmount);
+        play.Step(2.5f);
+        Assert.Equal(1, health.topImage.fillAmount);
     }
 }
