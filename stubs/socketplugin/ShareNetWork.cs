@@ -103,9 +103,7 @@ namespace socketplugin
                 }
                 catch (Exception)
                 {
-                    client?.Dispose();
-                    client = null;
-                    stream = null;
+                    close();
                 }
             }
         }
@@ -135,11 +133,7 @@ namespace socketplugin
             lock (connectionLock)
             {
                 if (stream == source)
-                {
-                    client.Dispose();
-                    client = null;
-                    stream = null;
-                }
+                    close();
             }
         }
 
