@@ -201,12 +201,6 @@ public class OnlineCountdownSceneController : MonoBehaviour {
             OnlineCountdownInformation.i.playerHeadshot++;
         }
 
-        FOnUserPref.CountdownScore.setKills(FOnUserPref.CountdownScore.getKills() + 1);
-        if (archer.lastHitHeadshot)
-        {
-            FOnUserPref.CountdownScore.setHeadshots(FOnUserPref.CountdownScore.getHeadshots() + 1);
-        }
-
         OnlineCountdownInformation.i.playerScore = realScore;
         OnlineCountdownInformation.i.playerKill++;
 

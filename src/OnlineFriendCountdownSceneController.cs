@@ -202,12 +202,6 @@ public class OnlineFriendCountdownSceneController : MonoBehaviour {
             OnlineFriendCountdownInformation.i.playerHeadshot++;
         }
 
-        FOnUserPref.CountdownScore.setKills(FOnUserPref.CountdownScore.getKills() + 1);
-        if (archer.lastHitHeadshot)
-        {
-            FOnUserPref.CountdownScore.setHeadshots(FOnUserPref.CountdownScore.getHeadshots() + 1);
-        }
-
         OnlineFriendCountdownInformation.i.playerScore = realScore;
         OnlineFriendCountdownInformation.i.playerKill++;
 

@@ -173,12 +173,7 @@ public class OnlineFriendSurvivalSceneController : MonoBehaviour
         
 
         //continue play
-        FOnUserPref.SurvivalScore.setKills(FOnUserPref.SurvivalScore.getKills() + 1);
         playerLoading.ResetCount();
-
-        //headshot
-        if (archer.lastHitHeadshot)
-            FOnUserPref.SurvivalScore.setHeadshots(FOnUserPref.SurvivalScore.getHeadshots() + 1);
 
 
         if (archer.lastHitHeadshot)

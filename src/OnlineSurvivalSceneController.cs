@@ -178,13 +178,7 @@ public class OnlineSurvivalSceneController : MonoBehaviour
         if (archer.lastHitHeadshot)
             hit_type = (byte)1;
         serverCommunicate.playerTotalScore(realScore, hit_type);
-        FOnUserPref.SurvivalScore.setKills(FOnUserPref.SurvivalScore.getKills() + 1);
         playerLoading.ResetCount();
-
-        if (archer.lastHitHeadshot)
-        {
-            FOnUserPref.SurvivalScore.setHeadshots(FOnUserPref.SurvivalScore.getHeadshots() + 1);
-        }
 
         if(archer.lastHitHeadshot)
             OnlineSurvivalInfomation.i.playerHeadshot++;

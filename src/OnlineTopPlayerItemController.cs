@@ -59,7 +59,7 @@ public class OnlineTopPlayerItemController : MonoBehaviour
 
 	public void animateRank(int rankFrom, float duration, float delay)
 	{
-		number.text = string.Empty + rankFrom.ToString();
+		number.text = string.Empty + (rankFrom + 1).ToString();
 		StartCoroutine(UniGOFunc.delayCoroutine(() =>
 		{
 			TweenAction action = TweenAction.addTweenAction(gameObject, (value) =>

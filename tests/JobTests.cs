@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using socketplugin;
@@ -79,6 +80,17 @@ public class JobTests
         select.hide();
         select.show();
         Assert.EndsWith(" 1", select.countdownNumber.text);
+        // Loading the menu again animates the own row from its old rank; its number reads the rank throughout.
+        var numbers = new HashSet<string>();
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        OnlineSceneManager.loadSelectMode();
+        play.Until(() =>
+        {
+            foreach (OnlineTopPlayerItemController row in Play.All<OnlineTopPlayerItemController>().Where(row => row.info?.name == "Archer"))
+                numbers.Add(row.number.text);
+            return clock.Elapsed.TotalSeconds > 2;
+        }, "the rank animation");
+        Assert.Equal(new[] { (list.playersInformation[list.playerIndex].rank + 1).ToString() }, numbers);
     }
 
     [Fact]
@@ -161,13 +173,17 @@ public class JobTests
         play.Until(() => scene.player != null, "the player's archer");
         scene.addScore(scene.player);
         Assert.Equal(1, rival.Expect("donegetscore").GetProperty("score").GetInt32());
+        scene.player.lastHitHeadshot = true;
+        scene.addScore(scene.player);
+        Assert.Equal(3, rival.Expect("donegetscore").GetProperty("score").GetInt32());
         rival.Send("callusingitem", new { item = 2, health = 0.5 });
         play.Until(() => scene.scoreView.competitorHealth.topImage.fillAmount == 0.5f, "the opponent's health");
         play.Until(() => scene.gameOverMenu.gameObject.activeSelf, "the result screen");
         play.Step(0.5f);
         Assert.Equal(9000 + OnlineLoadingCommunicate.taxedCoin(2000), GamePref.getCoin());
         Assert.Equal(1, FOnUserPref.CountdownScore.getWin());
-        Assert.Equal("1", scene.gameOverMenu.playerScore.text);
+        Assert.Equal((2, 1), (FOnUserPref.CountdownScore.getKills(), FOnUserPref.CountdownScore.getHeadshots()));
+        Assert.Equal("3", scene.gameOverMenu.playerScore.text);
     }
 
     [Fact]

@@ -279,7 +279,6 @@ public class RuleTests
         Assert.Equal((min, max, delay), (AutomaticStickmanController.perfectShotCountMin, AutomaticStickmanController.perfectShotCountMax, AutomaticStickmanController.shootDelay));
         Assert.Equal(kills + headshots, OnlineCountdownInformation.i.playerScore);
         Assert.Equal((kills, headshots), (OnlineCountdownInformation.i.playerKill, OnlineCountdownInformation.i.playerHeadshot));
-        Assert.Equal((kills, headshots), (FOnUserPref.CountdownScore.getKills(), FOnUserPref.CountdownScore.getHeadshots()));
         Assert.Equal((kills + headshots).ToString(), scene.scoreView.playerScore.text);
         Assert.Equal(kills >= 7, scene.barrierPanel.gameObject.activeSelf);
         Assert.Equal(kills >= 20, GameObject.Find("TwoAutomaticStickman[Updated]") != null);
