@@ -1,5 +1,6 @@
 /// <summary>
-/// True once the start has opened the session to the game server.
+/// True once the start has given the socket client the game server's address, whether or not
+/// the first connect succeeded.
 /// </summary>
 public static class FOnStatus {
     public static bool IPPortConnected;

@@ -13,7 +13,9 @@ public class OnlineStartController : MonoBehaviour {
         string server = Environment.GetEnvironmentVariable("GAME_SERVER");
         if (string.IsNullOrEmpty(server)) server = "127.0.0.1:5055";
         int separator = server.LastIndexOf(':');
-        FOnStatus.IPPortConnected = ShareNetWork.connect(server.Substring(0, separator), int.Parse(server.Substring(separator + 1)));
+        // A first connect that fails is retried on the address the socket client keeps.
+        ShareNetWork.connect(server.Substring(0, separator), int.Parse(server.Substring(separator + 1)));
+        FOnStatus.IPPortConnected = true;
 
         // "IV" is the invariant region of a machine set to no country.
         string region = RegionInfo.CurrentRegion.TwoLetterISORegionName;

@@ -340,7 +340,6 @@ public class RuleTests
     {
         using var play = new Play(withServer: false);
         play.Load("Start Menu");
-        Assert.False(FOnStatus.IPPortConnected);
         OnlineInitializeUIController initialize = SelectPlayMode(play).initializeView;
         MonoBehaviour view = initialize;
         if (fromLogin)
@@ -356,5 +355,47 @@ public class RuleTests
         Assert.False(view.gameObject.activeSelf);
         Assert.True(initialize.LostConnectionView.gameObject.activeSelf);
         Assert.Null(Play.Find<OnlineSelectModeController>());
+    }
+
+    [Fact]
+    public void ReconnectReachesLoginOnceTheServerIsUp()
+    {
+        using var play = new Play(withServer: false);
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        System.Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:" + port);
+        PlayerPrefs.SetString("OnlineUsername", "Archer");
+        play.Load("Start Menu");
+        OnlineSelectPlayModeSceneController scene = SelectPlayMode(play);
+        play.Step(21, 0.5f);
+        Assert.True(scene.initializeView.LostConnectionView.gameObject.activeSelf);
+        using var server = new GameServer.Server(port);
+        server.Start();
+        scene.Reconnect();
+        play.Until(() => Play.Find<OnlineSelectModeController>() != null, "login after Reconnect");
+    }
+
+    [Fact]
+    public void StrangerMatchAfterAFriendMatchGetsTheOpponentsEvents()
+    {
+        using var play = new Play(countdownSeconds: 3);
+        using var rival = new Opponent(play.Server);
+        StartMatch(play, rival, "Countdown");
+        play.Until(() => OnlineCountdownSceneController.instance.gameOverMenu.gameObject.activeSelf, "the first result");
+        play.LogIn();
+        Play.Find<OnlineSelectPlayModeSceneController>().CreateRoomButton();
+        play.Step(0.1f);
+        OnlineLoadingCommunicate.mode = OnlineLoadingCommunicate.GameMode.countdown;
+        OnlineSceneManager.loadJoinFriend();
+        play.Until(() => Play.Find<OnlineFriendCommunicateGameplayController>() != null, "the friend match");
+        long coins = GamePref.getCoin();
+        StartMatch(play, rival, "Countdown");
+        rival.Send("callputscore", new { score = 2, scoreid = 0 });
+        play.Until(() => OnlineCountdownInformation.i.competitorScore == 2, "the opponent's score");
+        play.Until(() => OnlineCountdownSceneController.instance.gameOverMenu.gameObject.activeSelf, "the result screen");
+        play.Step(0.5f);
+        Assert.Equal((coins - 1000, 1), (GamePref.getCoin(), FOnUserPref.CountdownScore.getLose()));
     }
 }

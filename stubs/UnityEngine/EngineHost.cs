@@ -55,8 +55,10 @@ namespace UnityEngine
         /// <summary>Resets the engine for one player whose prefs and device id live in dataDir.</summary>
         public static void Setup(string dataDir)
         {
-            foreach (GameObject go in liveObjects.ToArray())
-                if (go.transform.parent == null)
+            // Until none is left: an OnDestroy may make an object again (a singleton it reaches).
+            GameObject[] roots;
+            while ((roots = liveObjects.Where(go => go.transform.parent == null).ToArray()).Length > 0)
+                foreach (GameObject go in roots)
                     DestroyNow(go);
             foreach (Object asset in assets.Values)
                 if (asset is GameObject go)

@@ -1,6 +1,6 @@
 // Stands in for the game's socket client plugin: one TCP connection to the game server, one JSON
 // object per line both ways (the fields are described at the top of the game server stand-in).
-// Calls are written under a lock; a reader thread hands each reply to its listener on that thread.
+// Calls are written under a lock; a reader thread hands each reply to its listeners on that thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -162,31 +162,31 @@ namespace socketplugin
                         historyranking = rankings(message.GetProperty("yesterday")).ToArray();
                         timesmodenumberonline = message.GetProperty("countdown").GetInt32();
                         survalmodenumberonline = message.GetProperty("survival").GetInt32();
-                        messenger.rankListener?.doneranking();
+                        messenger.rankListener.each(listener => listener.doneranking());
                         break;
                     case "donerewardedrank":
-                        messenger.rewardedRankListener?.donerewardedrank(message.GetProperty("id").GetByte());
+                        messenger.rewardedRankListener.each(listener => listener.donerewardedrank(message.GetProperty("id").GetByte()));
                         break;
                     case "donegetscore":
-                        messenger.scoreListener?.donegetscore(message.GetProperty("score").GetInt32(), message.GetProperty("scoreid").GetByte());
+                        messenger.scoreListener.each(listener => listener.donegetscore(message.GetProperty("score").GetInt32(), message.GetProperty("scoreid").GetByte()));
                         break;
                     case "doneusingitemsupportenemy":
-                        messenger.usingitemEnemyListener?.doneusingitemsupportenemy(message.GetProperty("item").GetByte(), message.GetProperty("health").GetDouble());
+                        messenger.usingitemEnemyListener.each(listener => listener.doneusingitemsupportenemy(message.GetProperty("item").GetByte(), message.GetProperty("health").GetDouble()));
                         break;
                     case "donebehit":
-                        messenger.behitListener?.donebehit(message.GetProperty("health").GetDouble(), message.GetProperty("damageid").GetByte());
+                        messenger.behitListener.each(listener => listener.donebehit(message.GetProperty("health").GetDouble(), message.GetProperty("damageid").GetByte()));
                         break;
                     case "donewinlose":
-                        messenger.gameoverListener?.donewinlose(text(message, "winner"), message.GetProperty("score1").GetInt32(), message.GetProperty("score2").GetInt32());
+                        messenger.gameoverListener.each(listener => listener.donewinlose(text(message, "winner"), message.GetProperty("score1").GetInt32(), message.GetProperty("score2").GetInt32()));
                         break;
                     case "donedraw":
-                        messenger.gameoverListener?.donedraw(message.GetProperty("score1").GetInt32(), message.GetProperty("score2").GetInt32());
+                        messenger.gameoverListener.each(listener => listener.donedraw(message.GetProperty("score1").GetInt32(), message.GetProperty("score2").GetInt32()));
                         break;
                     case "doneunavailable":
-                        messenger.unavailableListener?.doneunavailable();
+                        messenger.unavailableListener.each(listener => listener.doneunavailable());
                         break;
                     case "donechat":
-                        messenger.chatListener?.donechat(text(message, "text"));
+                        messenger.chatListener.each(listener => listener.donechat(text(message, "text")));
                         break;
                 }
             }
@@ -224,26 +224,48 @@ namespace socketplugin
         public readonly Messenger itsMessenger = new Messenger();
     }
 
-    /// <summary>Holds the listeners for the messages the server sends on its own.</summary>
+    /// <summary>
+    /// Holds the listeners for the messages the server sends on its own. A set call adds its
+    /// listener to that kind's listeners, and each message goes to all of them.
+    /// </summary>
     public class Messenger
     {
-        internal volatile getscoreListener scoreListener;
-        internal volatile usingitemsupportenemyListener usingitemEnemyListener;
-        internal volatile behitListener behitListener;
-        internal volatile gameoverListener gameoverListener;
-        internal volatile chatListener chatListener;
-        internal volatile unavailabletableListener unavailableListener;
-        internal volatile rankingListener rankListener;
-        internal volatile rewardedrankListener rewardedRankListener;
+        internal readonly Listeners<getscoreListener> scoreListener = new Listeners<getscoreListener>();
+        internal readonly Listeners<usingitemsupportenemyListener> usingitemEnemyListener = new Listeners<usingitemsupportenemyListener>();
+        internal readonly Listeners<behitListener> behitListener = new Listeners<behitListener>();
+        internal readonly Listeners<gameoverListener> gameoverListener = new Listeners<gameoverListener>();
+        internal readonly Listeners<chatListener> chatListener = new Listeners<chatListener>();
+        internal readonly Listeners<unavailabletableListener> unavailableListener = new Listeners<unavailabletableListener>();
+        internal readonly Listeners<rankingListener> rankListener = new Listeners<rankingListener>();
+        internal readonly Listeners<rewardedrankListener> rewardedRankListener = new Listeners<rewardedrankListener>();
 
-        public void setScoreListener(getscoreListener listener) { scoreListener = listener; }
-        public void setUsingitemEnemyListener(usingitemsupportenemyListener listener) { usingitemEnemyListener = listener; }
-        public void setbehitListener(behitListener listener) { behitListener = listener; }
-        public void setGameoverListener(gameoverListener listener) { gameoverListener = listener; }
-        public void setChatListener(chatListener listener) { chatListener = listener; }
-        public void setUnvaliableListener(unavailabletableListener listener) { unavailableListener = listener; }
-        public void setRankListener(rankingListener listener) { rankListener = listener; }
-        public void setRewardedRankListener(rewardedrankListener listener) { rewardedRankListener = listener; }
+        public void setScoreListener(getscoreListener listener) { scoreListener.add(listener); }
+        public void setUsingitemEnemyListener(usingitemsupportenemyListener listener) { usingitemEnemyListener.add(listener); }
+        public void setbehitListener(behitListener listener) { behitListener.add(listener); }
+        public void setGameoverListener(gameoverListener listener) { gameoverListener.add(listener); }
+        public void setChatListener(chatListener listener) { chatListener.add(listener); }
+        public void setUnvaliableListener(unavailabletableListener listener) { unavailableListener.add(listener); }
+        public void setRankListener(rankingListener listener) { rankListener.add(listener); }
+        public void setRewardedRankListener(rewardedrankListener listener) { rewardedRankListener.add(listener); }
+    }
+
+    /// <summary>The listeners of one kind, each added once; read by the reader thread.</summary>
+    internal class Listeners<T> where T : class
+    {
+        volatile T[] all = new T[0];
+
+        public void add(T listener)
+        {
+            lock (this)
+                if (Array.IndexOf(all, listener) < 0)
+                    all = [.. all, listener];
+        }
+
+        public void each(Action<T> call)
+        {
+            foreach (T listener in all)
+                call(listener);
+        }
     }
 
     /// <summary>The calls to the server; the connect, login and search replies go to the listener passed with the call.</summary>
