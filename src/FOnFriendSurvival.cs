@@ -54,11 +54,6 @@ public static class FOnFriendSurvival {
         onStart(new SurvivalStartInformation {
             latency = Mathf.Max((float) OnlineFriendLoadingCommunicate.pairedInformation.lagTime + diff - OnlineFriendLoadingCommunicate.loadSceneDelayStandardTime, 0)
         });
-        // onStart fires a second time with the raw lag. A handler that stores latency ends up with
-        // this value, not the clamped one.
-        onStart(new SurvivalStartInformation {
-            latency = (float) OnlineFriendLoadingCommunicate.pairedInformation.lagTime
-        });
 
         // These handlers use +=, so they add to what the caller already put in the delegates. The
         // countdown mode uses = and replaces it instead.

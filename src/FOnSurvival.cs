@@ -43,7 +43,6 @@ public static class FOnSurvival {
 
 		//1Sync with the other side
 		onStart(new SurvivalStartInformation{	latency = Mathf.Max((float)OnlineLoadingCommunicate.pairedInformation.lagTime + realTime -	OnlineLoadingCommunicate.loadSceneDelayStandardTime, 0)});
-		onStart(new SurvivalStartInformation{	latency = (float)OnlineLoadingCommunicate.pairedInformation.lagTime																		});
 
 		//2Send data to each other
 		playerTotalScore += (info)	=> { OnlineCommunicateGameplayController.i.PutScore(info.score, info.scoreID); };

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 using socketplugin;
@@ -42,7 +43,7 @@ public class OnlineCommunicateGameplayController : MonoBehaviour, socketplugin.g
     /// Socket callbacks only enqueue work here. Update runs it, so handlers execute on Unity's main
     /// thread.
     /// </summary>
-    public Queue<System.Action> ExecuteOnMainThread = new Queue<System.Action>();
+    public ConcurrentQueue<System.Action> ExecuteOnMainThread = new ConcurrentQueue<System.Action>();
 
     private string _modeldevice;
     private string modeldevice
@@ -92,7 +93,7 @@ public class OnlineCommunicateGameplayController : MonoBehaviour, socketplugin.g
         // this same frame.
         while (ExecuteOnMainThread.Count > 0)
         {
-            System.Action action = ExecuteOnMainThread.Dequeue();
+            ExecuteOnMainThread.TryDequeue(out System.Action action);
             if (action != null)
             {
                 action?.Invoke();

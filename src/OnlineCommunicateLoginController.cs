@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using socketplugin;
 using UnityEngine;
@@ -29,7 +30,7 @@ public class OnlineCommunicateLoginController : MonoBehaviour, connectListener, 
         }
     }
 
-    public Queue<System.Action> ExecuteOnMainThread = new Queue<System.Action>();
+    public ConcurrentQueue<System.Action> ExecuteOnMainThread = new ConcurrentQueue<System.Action>();
     //on complete action
     public List<OCAction> onDoneLogin = new List<OCAction>();
     public List<System.Action<FOnFindCompetitor.PairedInformation>> onDoneSearchMatch = new List<System.Action<FOnFindCompetitor.PairedInformation>>();
@@ -116,7 +117,7 @@ public class OnlineCommunicateLoginController : MonoBehaviour, connectListener, 
     {
         while (ExecuteOnMainThread.Count > 0)
         {
-            System.Action action = ExecuteOnMainThread.Dequeue();
+            ExecuteOnMainThread.TryDequeue(out System.Action action);
             if (action != null)
             {
                 action?.Invoke();

@@ -21,7 +21,8 @@ public class OnlineCountdownGameOverController : MonoBehaviour
     public static float totalCoin = 0;
     void Start()
     {
-        // Runs once per Start, so every load of this screen adds one match to the statistics.
+        // Runs once per Start, so every load of this screen adds one match to the statistics (an
+        // unavailabe result adds none).
         updatePrefValue();
         setValue();
     }
@@ -75,7 +76,10 @@ public class OnlineCountdownGameOverController : MonoBehaviour
 
         OnlineCountdownInformation info = OnlineCountdownSceneController.instance.information;
 
-        // Any type other than draw or win, unavailabe included, counts as a loss here.
+        // An unavailabe result is no result: nothing is saved. Any other type than draw or win
+        // counts as a loss.
+        if (result.gameOverType.Type == OnlineCommunicateGameplayController.GameOverType.unavailabe)
+            return;
         if (result.gameOverType.Type == OnlineCommunicateGameplayController.GameOverType.draw)
         {
             FOnUserPref.CountdownScore.setDraw(FOnUserPref.CountdownScore.getDraw()+1);

@@ -318,7 +318,7 @@ public class OnlineCountdownSceneController : MonoBehaviour {
         }
 
         StartCoroutine(delayCoroutine(()=>{
-            generatePlayer();
+            if (playing) generatePlayer();
         }, 2f));
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using socketplugin;
 using UnityEngine;
@@ -63,7 +64,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
     /// <summary>
     /// Listener callbacks only enqueue work. Handlers and UI updates run later, inside Update.
     /// </summary>
-    public Queue<Action> ExecuteOnMainThread = new Queue<Action>();
+    public ConcurrentQueue<Action> ExecuteOnMainThread = new ConcurrentQueue<Action>();
 
     void Start () {
     }
@@ -85,7 +86,7 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
         // The loop runs until the queue is empty, so actions enqueued while draining run in the
         // same frame. Null entries are skipped.
         while (ExecuteOnMainThread.Count > 0) {
-            Action method = ExecuteOnMainThread.Dequeue();
+            ExecuteOnMainThread.TryDequeue(out Action method);
             if (method != null)
                 method();
         }

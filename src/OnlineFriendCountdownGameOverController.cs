@@ -58,6 +58,8 @@ public class OnlineFriendCountdownGameOverController : MonoBehaviour {
         FOnFriendCountdown.CountdownFinishInformation gameOverInfo = OnlineFriendCountdownSceneController.gameOverInfo;
         OnlineFriendCountdownInformation info = OnlineFriendCountdownSceneController.instance.information;
 
+        // An unavailabe result is no result, so nothing is saved.
+        if (gameOverInfo.gameOverType.Type == OnlineFriendCommunicateGameplayController.GameOverType.unavailabe) return;
         if (gameOverInfo.gameOverType.Type == OnlineFriendCommunicateGameplayController.GameOverType.draw) FOnUserPref.CountdownScore.setDraw(FOnUserPref.CountdownScore.getDraw() + 1);
         else if (gameOverInfo.gameOverType.Type == OnlineFriendCommunicateGameplayController.GameOverType.win) FOnUserPref.CountdownScore.setWin(FOnUserPref.CountdownScore.getWin() + 1);
         else FOnUserPref.CountdownScore.setLose(FOnUserPref.CountdownScore.getLose() + 1);
@@ -66,9 +68,8 @@ public class OnlineFriendCountdownGameOverController : MonoBehaviour {
         // Best score compares the locally tracked playerScore, not the server-reported PlayerScore
         // shown on screen.
         if (info.playerScore > FOnUserPref.CountdownScore.getBestScore()) FOnUserPref.CountdownScore.setBestScore(info.playerScore);
-        // A win extends the streak, a loss resets it to 0, and a draw or unavailabe leaves it
-        // unchanged. For example, a streak of 3 followed by a draw stays 3, and followed by a loss
-        // becomes 0.
+        // A win extends the streak, a loss resets it to 0, and a draw leaves it unchanged. For
+        // example, a streak of 3 followed by a draw stays 3, and followed by a loss becomes 0.
         if (gameOverInfo.gameOverType.Type == OnlineFriendCommunicateGameplayController.GameOverType.win) FOnUserPref.CountdownScore.setMultiWin(FOnUserPref.CountdownScore.getMultiWin() + 1);
         else if (gameOverInfo.gameOverType.Type == OnlineFriendCommunicateGameplayController.GameOverType.lose) FOnUserPref.CountdownScore.setMultiWin(0);
         // Best streak is checked after the streak changes, so a win that sets a new record is

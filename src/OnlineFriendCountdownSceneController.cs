@@ -319,7 +319,7 @@ public class OnlineFriendCountdownSceneController : MonoBehaviour {
         }
 
         StartCoroutine(delayCoroutine(()=>{
-            generatePlayer();
+            if (playing) generatePlayer();
         }, 2f));
     }
 

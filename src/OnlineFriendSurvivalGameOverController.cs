@@ -21,8 +21,7 @@ public class OnlineFriendSurvivalGameOverController : MonoBehaviour
 
     void Start()
     {
-        // Statistics are saved before setValue can return early, so they are recorded even when
-        // setValue leaves the labels unset.
+        // Statistics are saved before the labels are filled; an unavailable result does neither.
         updatePrefValue();
         setValue();
     }
@@ -75,6 +74,12 @@ public class OnlineFriendSurvivalGameOverController : MonoBehaviour
         if (float.IsNaN(clearTime))
         {
             clearTime = 0;
+        }
+
+        // An unavailable result is no result, so nothing is saved.
+        if (gameover.gameOverType.Type == OnlineFriendCommunicateGameplayController.GameOverType.unavailabe)
+        {
+            return;
         }
 
         if (gameover.gameOverType.Type == OnlineFriendCommunicateGameplayController.GameOverType.draw)

@@ -61,8 +61,8 @@ public class OnlineInitializeUIController : MonoBehaviour
     {
         while (!OnlineCommunicateLoginController.i.initialized)
         {
-            // Uses scaled time, so it does not advance while time scale is 0.
-            yield return new WaitForSeconds(0.1f);
+            // Polls in real time, like the 20 s timeout, so it keeps running while time scale is 0.
+            yield return new WaitForSecondsRealtime(0.1f);
         }
 
         onFinish.Invoke();

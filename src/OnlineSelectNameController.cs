@@ -27,6 +27,7 @@ public class OnlineSelectNameController : MonoBehaviour {
 
     public void startPopup (System.Action<string> onCompleted){
         show ();
+        onOKButton.RemoveAllListeners ();
         onOKButton.AddListener ( (str) => {
             onCompleted.Invoke (str);
             hide ();

@@ -72,12 +72,15 @@ public class OnlineSurvivalGameOverController : MonoBehaviour {
         if (float.IsNaN (time))
             time = 0;
 
+        // An unavailable result is no result, so nothing is saved.
+        if (result.gameOverType.Type == OnlineCommunicateGameplayController.GameOverType.unavailabe)
+            return;
         if (result.gameOverType.Type == OnlineCommunicateGameplayController.GameOverType.draw){
             FOnUserPref.SurvivalScore.setDraw (FOnUserPref.SurvivalScore.getDraw () + 1);
         } else if (result.gameOverType.Type == OnlineCommunicateGameplayController.GameOverType.win){
             FOnUserPref.SurvivalScore.setWin (FOnUserPref.SurvivalScore.getWin () + 1);
         } else {
-            // Any result other than draw or win, including unavailable, counts as a loss here.
+            // Any result other than draw or win counts as a loss here.
             FOnUserPref.SurvivalScore.setLose (FOnUserPref.SurvivalScore.getLose () + 1);
         }
         FOnUserPref.SurvivalScore.setKills (FOnUserPref.SurvivalScore.getKills () + info.playerKill);

@@ -21,7 +21,7 @@ public class RectTransformPositionFlip : MonoBehaviour
         }
         if (FlipScaleTransforms != null)
         {
-            foreach (RectTransform item in FlipScaleTransforms)
+            foreach (Transform item in FlipScaleTransforms)
             {
                 item.localScale = new Vector3(-item.localScale.x, item.localScale.y, item.localScale.z);
             }

@@ -60,11 +60,10 @@ public class StartMatchController : MonoBehaviour
     }
 
     public void fullyHide() {
-        if (onStartCompleted == null) {
-            return;
+        if (onStartCompleted != null) {
+            onStartCompleted.Invoke();
+            onStartCompleted = null;
         }
-        onStartCompleted.Invoke();
-        onStartCompleted = null;
 
         gameObject.SetActive(false);
     }

@@ -25,6 +25,12 @@ public class JobTests
         popup.OK();
         play.Until(() => Play.Find<OnlineSelectModeController>() != null, "mode select after login");
         Assert.Equal("Robin", FOnUsername.getUsername());
+        // Opened again, the popup hands the name to its new caller alone.
+        string named = null;
+        popup.startPopup(name => named = name);
+        popup.inputField.text = "Marian";
+        popup.OK();
+        Assert.Equal(("Marian", "Robin"), (named, FOnUsername.getUsername()));
         Assert.NotNull(Play.Find<OnlineTopPlayerController>());
         Assert.NotNull(Play.Find<OnlinePlayerRecordController>());
         Assert.NotNull(GameObject.Find("Achievement Button"));
@@ -171,6 +177,10 @@ public class JobTests
         play.StartMatch(rival, OnlineLoadingCommunicate.GameMode.countdown);
         OnlineCountdownSceneController scene = OnlineCountdownSceneController.instance;
         play.Until(() => scene.player != null, "the player's archer");
+        // The start panel's count ends, then the panel hides.
+        scene.startMatch.startGame();
+        scene.startMatch.fullyHide();
+        Assert.False(scene.startMatch.gameObject.activeSelf);
         scene.addScore(scene.player);
         Assert.Equal(1, rival.Expect("donegetscore").GetProperty("score").GetInt32());
         scene.player.lastHitHeadshot = true;
@@ -256,6 +266,19 @@ public class JobTests
         });
         play.Step(0.5f);
         Assert.True(Play.Find<OnlineFriendCountdownGameOverController>() != null);
+        // Friend survival: the clock starts from the time gone since pairing, less the standard load
+        // time; a match with no result saves nothing.
+        OnlineLoadingCommunicate.mode = OnlineLoadingCommunicate.GameMode.survival;
+        Play.Find<OnlineFriendCountdownGameOverController>().replayButton();
+        play.Step(3, 1);
+        Assert.InRange(OnlineFriendSurvivalCommunicate.instance.startInformation.latency, 0.79f, 0.81f);
+        OnlineFriendSurvivalSceneController.instance.gameOver(new FOnFriendSurvival.SurvivalFinishInformation
+        {
+            gameOverType = new OnlineFriendCommunicateGameplayController.GameOverInformation { Type = OnlineFriendCommunicateGameplayController.GameOverType.unavailabe }
+        });
+        play.Step(0.5f);
+        Assert.True(Play.Find<OnlineFriendSurvivalGameOverController>() != null);
+        Assert.Equal(0, FOnUserPref.SurvivalScore.getLose());
     }
 
     [Fact]

@@ -63,7 +63,7 @@ public class RuleTests
     [InlineData("Countdown", "win:3:1:9 win:2:0:4 draw:1:1:5 win:4:2:12", 3, 1, 0, 10, 4, 12, 3, 3)]
     [InlineData("Countdown", "win:1:0:2 lose:5:5:20 draw:0:0:0", 1, 1, 1, 6, 5, 20, 0, 1)]
     [InlineData("Survival", "win:2:1:40 win:1:0:30 lose:3:1:70 win:0:0:10", 3, 0, 1, 6, 2, 70, 1, 2)]
-    [InlineData("Survival", "unavailabe:1:0:5 draw:2:2:8", 0, 1, 1, 3, 2, 8, 0, 0)]
+    [InlineData("Survival", "unavailabe:1:0:5 draw:2:2:8", 0, 1, 0, 2, 2, 8, 0, 0)]
     public void ResultUpdatesStatisticsAndStreak(string scene, string matches, int wins, int draws, int losses,
         int kills, int headshots, int best, int streak, int bestStreak)
     {
@@ -304,6 +304,40 @@ public class RuleTests
         OnlineCommunicateLoginController.Reconnected();
         play.Step(0.1f);
         Assert.True(OnlineCommunicateLoginController.IsConnecting());
+    }
+
+    // The socket's reader thread hands events on while Update runs the queued ones on the main thread:
+    // each runs once, none is lost, and handing one on never throws.
+    [Fact]
+    public void EventsFromTheSocketThreadRunOnceEach()
+    {
+        using var play = new Play(withServer: false);
+        const int events = 200000;
+        int scores = 0, friendScores = 0, rankings = 0;
+        OnlineCommunicateGameplayController.i.onDoneGetScore.Add(new OCAction<int, byte> { obj = play, action = (score, id) => scores++ });
+        OnlineFriendCommunicateGameplayController.i.onDoneGetScore.Add(new OCAction<int, byte> { obj = play, action = (score, id) => friendScores++ });
+        OnlineCommunicateLoginController.i.onDoneRanking.Add(new OCAction { obj = play, action = () => rankings++ });
+        System.Exception thrown = null;
+        var socket = new System.Threading.Thread(() =>
+        {
+            try
+            {
+                for (int n = 0; n < events; n++)
+                {
+                    OnlineCommunicateGameplayController.i.donegetscore(n, 0);
+                    OnlineFriendCommunicateGameplayController.i.donegetscore(n, 0);
+                    OnlineCommunicateLoginController.i.doneranking();
+                }
+            }
+            catch (System.Exception e) { thrown = e; }
+        });
+        socket.Start();
+        while (socket.IsAlive)
+            play.Step(0.01f);
+        play.Step(0.01f);
+        Assert.Null(thrown);
+        Assert.Equal((events, events, events), (scores, friendScores, rankings));
+        Assert.DoesNotContain(play.Output, line => line.Contains("Exception"));
     }
 
     // A match that hears nothing for 20 s shows the reconnect popup once and gives half the stake back.
