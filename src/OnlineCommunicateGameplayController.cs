@@ -132,7 +132,7 @@ public class OnlineCommunicateGameplayController : MonoBehaviour, socketplugin.g
         });
     }
 
-    public void doneusingitemsupportenemy(byte item, double heath)
+    public void doneusingitemsupportenemy(byte item, double health)
     {
         OnlineCommunicateLoginController.Reconnected();
 
@@ -140,14 +140,14 @@ public class OnlineCommunicateGameplayController : MonoBehaviour, socketplugin.g
         {
             foreach (OCAction<byte, double> action in onDoneUsingItemSupportEnemy.ToArray())
             {
-                action.Invoke(item, heath);
+                action.Invoke(item, health);
             }
         });
 
 
     }
 
-    public void donebehit(double heath, byte iddamage)
+    public void donebehit(double health, byte iddamage)
     {
         OnlineCommunicateLoginController.Reconnected();
 
@@ -155,7 +155,7 @@ public class OnlineCommunicateGameplayController : MonoBehaviour, socketplugin.g
         {
             foreach (OCAction<double, byte> action in onDoneBeHit.ToArray())
             {
-                action.Invoke(heath, iddamage);
+                action.Invoke(health, iddamage);
             }
         });
     }
@@ -169,16 +169,16 @@ public class OnlineCommunicateGameplayController : MonoBehaviour, socketplugin.g
             // deviceID names the winner. If it is this device, the player wins with the higher
             // score, otherwise loses with the lower. For example, 120 and 80 with a matching id
             // give win, 120 vs 80.
-            bool reverse = modeldevice.Equals(deviceID);
+            bool playerWon = modeldevice.Equals(deviceID);
             int lowPlayerScore = Mathf.Min(player1, player2);
             int highPlayerScore = Mathf.Max(player1, player2);
             foreach (OCAction<GameOverInformation> action in onGameOver.ToArray())
             {
                 action.Invoke(new GameOverInformation()
                 {
-                    Type = reverse ? GameOverType.win : GameOverType.lose,
-                    PlayerScore =  reverse ? highPlayerScore : lowPlayerScore,
-                    CompetitorScore = reverse ? lowPlayerScore : highPlayerScore
+                    Type = playerWon ? GameOverType.win : GameOverType.lose,
+                    PlayerScore =  playerWon ? highPlayerScore : lowPlayerScore,
+                    CompetitorScore = playerWon ? lowPlayerScore : highPlayerScore
                 });
             }
         });

@@ -494,10 +494,10 @@ public class OnlineCountdownSceneController : MonoBehaviour {
 
         spawnerObject.AddComponent<RectTransform>();
 
-        Transform stickmanSpawnBounus = Instantiate(spawner.transform.GetChild(0), spawnerObject.transform, false);
+        Transform stickmanSpawnBonus = Instantiate(spawner.transform.GetChild(0), spawnerObject.transform, false);
         Transform badStickmanShower = Instantiate(spawner.transform.GetChild(1), spawnerObject.transform, false);
 
-        stickmanSpawnBounus.name = spawner.transform.GetChild(0).name;
+        stickmanSpawnBonus.name = spawner.transform.GetChild(0).name;
         badStickmanShower.name = spawner.transform.GetChild(1).name;
 
         return UniGOFunc.CopyComponent(spawner, spawnerObject.gameObject);

@@ -103,19 +103,19 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
             }
         });
     }
-    public void doneusingitemsupportenemy (byte item, double heath) {
+    public void doneusingitemsupportenemy (byte item, double health) {
         OnlineCommunicateLoginController.Reconnected();
         ExecuteOnMainThread.Enqueue(() => {
             foreach (OCAction<byte, double> action in onDoneUsingItemSupportEnemy.ToArray()) {
-                action.Invoke(item, heath);
+                action.Invoke(item, health);
             }
         });
     }
-    public void donebehit (double heath, byte iddamage) {
+    public void donebehit (double health, byte iddamage) {
         OnlineCommunicateLoginController.Reconnected();
         ExecuteOnMainThread.Enqueue(() => {
             foreach (OCAction<double, byte> action in onDoneBeHit.ToArray()) {
-                action.Invoke(heath, iddamage);
+                action.Invoke(health, iddamage);
             }
         });
     }
@@ -125,16 +125,16 @@ public class OnlineFriendCommunicateGameplayController : MonoBehaviour, getscore
         ExecuteOnMainThread.Enqueue(() => {
             // deviceID is treated as the winner. If it matches this device the result is win,
             // otherwise lose.
-            bool Player1 = modeldevice.Equals(deviceID);
+            bool playerWon = modeldevice.Equals(deviceID);
             // The winner is given the higher score whatever the argument order. For example,
             // player1 30, player2 45 and a matching id give a win at 45 to 30; a non-matching id
             // gives a loss at 30 to 45.
             int min = Mathf.Min(player1, player2), max = Mathf.Max(player1, player2);
             foreach (OCAction<GameOverInformation> action in onGameOver.ToArray()) {
                 action.Invoke(new GameOverInformation {
-                    Type = Player1 ? GameOverType.win : GameOverType.lose,
-                    PlayerScore = Player1 ? max : min,
-                    CompetitorScore = Player1 ? min : max
+                    Type = playerWon ? GameOverType.win : GameOverType.lose,
+                    PlayerScore = playerWon ? max : min,
+                    CompetitorScore = playerWon ? min : max
                 });
             }
         });

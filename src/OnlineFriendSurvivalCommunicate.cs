@@ -25,8 +25,8 @@ public class OnlineFriendSurvivalCommunicate : MonoBehaviour
         // OnlineFriendSurvivalInfomation.i must already exist here; only its constructor sets it.
         OnlineFriendSurvivalInfomation.i.competitorScore = 0;
 
-        // The gameOverCommand and playerExit lambdas capture this variable, not its value, so they
-        // call whatever StartGame assigns to it through ref.
+        // The gameOverCommand and competitorExit lambdas capture this variable, not its value, so
+        // they call whatever StartGame assigns to it through ref.
         System.Action release = () => { };
 
         System.Action<FOnFriendSurvival.SurvivalStartInformation> inform = (FOnFriendSurvival.SurvivalStartInformation info) =>
@@ -75,7 +75,7 @@ public class OnlineFriendSurvivalCommunicate : MonoBehaviour
 
         };
 
-        System.Action playerExit = () =>
+        System.Action competitorExit = () =>
         {
             release();
             OnlineFriendSurvivalSceneController.instance.backButton();
@@ -124,7 +124,7 @@ public class OnlineFriendSurvivalCommunicate : MonoBehaviour
             competitorItem,
             gameOverCommand,
             ref _playerExit,
-            playerExit,
+            competitorExit,
             ref release);
 
         // Appended after StartGame, so the release it assigned runs on exit rather than the empty

@@ -41,7 +41,7 @@ public class OnlineLoadingCommunicate : MonoBehaviour
 
         System.Action release = () => { };
 
-        System.Action<FOnFindCompetitor.PairedInformation> onSucess = (FOnFindCompetitor.PairedInformation info) =>
+        System.Action<FOnFindCompetitor.PairedInformation> onSuccess = (FOnFindCompetitor.PairedInformation info) =>
         {
             release();
             pairedInformation = info;
@@ -64,7 +64,7 @@ public class OnlineLoadingCommunicate : MonoBehaviour
             OnlineSceneManager.loadSelectMode();
         };
 
-        FOnFindCompetitor.findCompetitor(playerInfo, onSucess, onFailed, ref _cancelFind, ref release);
+        FOnFindCompetitor.findCompetitor(playerInfo, onSuccess, onFailed, ref _cancelFind, ref release);
         _cancelFind += release;
     }
 

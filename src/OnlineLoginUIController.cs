@@ -55,7 +55,7 @@ public class OnlineLoginUIController : MonoBehaviour
                 winStreak = FOnUserPref.getMultiWin(),
             };
 
-            Action<FOnLogin.LoginSuccess> onLogginSuccess = delegate (FOnLogin.LoginSuccess successInfo)
+            Action<FOnLogin.LoginSuccess> onLoginSuccess = delegate (FOnLogin.LoginSuccess successInfo)
             {
                 // The login may answer after this scene object is destroyed. Unity's == null check
                 // detects that.
@@ -74,7 +74,7 @@ public class OnlineLoginUIController : MonoBehaviour
             };
 
             OnlineLoginUIController.loginInformation = info;
-            FOnLogin.Login(this, info, onLogginSuccess, ref release);
+            FOnLogin.Login(this, info, onLoginSuccess, ref release);
         }
     }
 

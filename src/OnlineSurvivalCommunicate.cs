@@ -69,7 +69,7 @@ public class OnlineSurvivalCommunicate : MonoBehaviour {
         };
         _playerExit = delegate () {
         };
-        System.Action countdownBack = delegate {
+        System.Action competitorExit = delegate {
             release.Invoke ();
             OnlineSurvivalSceneController.instance.backButton ();
         };
@@ -92,7 +92,7 @@ public class OnlineSurvivalCommunicate : MonoBehaviour {
             else if (effect.itemID == 3)
                 OnlineSurvivalSceneController.instance.scoreView.competitorEffects.triggerFreeze ();
         };
-        FOnSurvival.StartGame (this, start, ref _playerTotalScore, ref _playerHealth, ref _playerEffect, competitorTotalScore, competitorHealth, competitorEffect, gameOver, ref _playerExit, countdownBack, ref release);
+        FOnSurvival.StartGame (this, start, ref _playerTotalScore, ref _playerHealth, ref _playerEffect, competitorTotalScore, competitorHealth, competitorEffect, gameOver, ref _playerExit, competitorExit, ref release);
         // This appends the value release holds after StartGame, so it runs after any exit handler
         // StartGame installed.
         _playerExit += release;

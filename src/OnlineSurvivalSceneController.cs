@@ -430,9 +430,9 @@ public class OnlineSurvivalSceneController : MonoBehaviour
     {
         foreach (var canvas in FindObjectsOfType<Canvas>())
         {
-            var tf = canvas.transform.Find(name);
-            if (tf != null)
-                return tf;
+            var target = canvas.transform.Find(name);
+            if (target != null)
+                return target;
         }
         return null;
     }
@@ -464,18 +464,18 @@ public class OnlineSurvivalSceneController : MonoBehaviour
         if (front == null)
             return;
         AutomaticSpawnController spawner = FindObjectOfType<AutomaticSpawnController>();
-        AutomaticSpawnController spawner2 = cloneSpawner(spawner);
-        spawner2.transform.SetParent(front);
-        AutomaticSpawnController spawner3 = Instantiate(spawner2.transform, spawner2.transform.parent, false).GetComponent<AutomaticSpawnController>();
-        RectTransform tf2 = front.GetChild(0).GetComponent<RectTransform>();
-        RectTransform tf3 = front.GetChild(1).GetComponent<RectTransform>();
-        updateSameSize(tf3, spawner2.transform);
-        updateSameSize(tf2, spawner3.transform);
+        AutomaticSpawnController newSpawner = cloneSpawner(spawner);
+        newSpawner.transform.SetParent(front);
+        AutomaticSpawnController copySpawner = Instantiate(newSpawner.transform, newSpawner.transform.parent, false).GetComponent<AutomaticSpawnController>();
+        RectTransform staticTarget = front.GetChild(0).GetComponent<RectTransform>();
+        RectTransform movableTarget = front.GetChild(1).GetComponent<RectTransform>();
+        updateSameSize(movableTarget, newSpawner.transform);
+        updateSameSize(staticTarget, copySpawner.transform);
         front.name = front.name + "[Updated]";
         Destroy(spawner.gameObject, 10f);
         Destroy(spawner);
-        Destroy(tf2.gameObject);
-        Destroy(tf3.gameObject);
+        Destroy(staticTarget.gameObject);
+        Destroy(movableTarget.gameObject);
     }
 
     /// <summary>

@@ -64,8 +64,8 @@ public class OnlineTopPlayerArranger : MonoBehaviour
         items = new OnlineTopPlayerItemController[lst.Length];
         for (int i = 0; i < lst.Length; i++)
         {
-            OnlineTopPlayerItemController origin_item = (i == playersInformation.playerIndex) ? player : anotherPlayer;
-            var item = Instantiate<OnlineTopPlayerItemController>(origin_item, origin_item.transform.parent, false);
+            OnlineTopPlayerItemController template = (i == playersInformation.playerIndex) ? player : anotherPlayer;
+            var item = Instantiate<OnlineTopPlayerItemController>(template, template.transform.parent, false);
             item.rectTransform.anchoredPosition = new Vector2(item.rectTransform.anchoredPosition.x, -(paddingTop + space / 2 + space * i));
             item.setValue(lst[i], lst[i].rank);
             item.gameObject.SetActive(true);
@@ -88,20 +88,20 @@ public class OnlineTopPlayerArranger : MonoBehaviour
     {
         float distanceToTop = Mathf.Abs(value + OffsetY);
         float maxDistanceToTop = Mathf.Max(scrollRect.content.rect.height - scrollRectTransform.rect.height, 0);
-        float tmp = 0;
+        float normalizedFromTop = 0;
         if (distanceToTop <= scrollRectTransform.rect.height / 2)
         {
-            tmp = 0;
+            normalizedFromTop = 0;
         }
         else if (distanceToTop >= scrollRectTransform.rect.height / 2 + maxDistanceToTop)
         {
-            tmp = 1;
+            normalizedFromTop = 1;
         }
         else
         {
-            tmp = (distanceToTop - (scrollRectTransform.rect.height / 2)) / maxDistanceToTop;
+            normalizedFromTop = (distanceToTop - (scrollRectTransform.rect.height / 2)) / maxDistanceToTop;
         }
-        scrollRect.verticalNormalizedPosition = 1 - tmp;
+        scrollRect.verticalNormalizedPosition = 1 - normalizedFromTop;
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ public class ScoreViewEffectController : MonoBehaviour
 
 	private void triggerEffect(Transform transform)
 	{
-		Transform one = Instantiate(transform, transform.parent, false);
-		one.gameObject.SetActive(true);
+		Transform copy = Instantiate(transform, transform.parent, false);
+		copy.gameObject.SetActive(true);
 	}
 }
