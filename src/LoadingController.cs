@@ -26,7 +26,7 @@ public class LoadingController : MonoBehaviour
             {
                 SetValue(value);
             }, new Vector2(0.0f, 1.0f), 30, null)
-            .ignoreTimeScale(true) as TweenAction;
+            .ignoreTimeScale(true);
 
         tweenAction.onFinish += delegate
         {

@@ -13,7 +13,7 @@ public class OnlineCharacterSpineAvatarController : MonoBehaviour
 
     void Start()
     {
-        var IdleTrack = SkeletonGraphic.AnimationState.SetAnimation(0, IdleKey, true);
+        SkeletonGraphic.AnimationState.SetAnimation(0, IdleKey, true);
         StartCoroutine(PlaySkill(Random.Range(SkillDelayTime.x, SkillDelayTime.y)));
     }
 
@@ -25,12 +25,12 @@ public class OnlineCharacterSpineAvatarController : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
-        var SkillTrack = SkeletonGraphic.AnimationState.SetAnimation(0, SkillKey, false);
+        SkeletonGraphic.AnimationState.SetAnimation(0, SkillKey, false);
 
         // SkillTime of 0 or less waits for the skill animation's own length.
         yield return new WaitForSeconds(SkillTime <= 0 ? SkeletonGraphic.Skeleton.data.FindAnimation(SkillKey).duration : SkillTime);
 
-        var IdleTrack = SkeletonGraphic.AnimationState.SetAnimation(0, IdleKey, true);
+        SkeletonGraphic.AnimationState.SetAnimation(0, IdleKey, true);
 
         StartCoroutine(PlaySkill(Random.Range(SkillDelayTime.x, SkillDelayTime.y)));
     }

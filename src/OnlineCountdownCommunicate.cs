@@ -30,13 +30,13 @@ public class OnlineCountdownCommunicate : MonoBehaviour
             startInformation = info;
             OnlineCountdownSceneController.instance.scoreView.initContent();
         };
-        _playerTotalScore = (info) => { { } };
+        _playerTotalScore = (info) => { };
 
         Action<FOnCountdown.PlayerAddScoreInformation> _competitorTotalScore = (info) =>
         {
             // Max keeps the score from dropping when updates repeat or arrive late: 40 followed by
             // 35 still shows 40.
-            OnlineCountdownInformation.i.competitorScore = Mathf.Max(OnlineCountdownInformation.i.competitorScore, info.score); ;
+            OnlineCountdownInformation.i.competitorScore = Mathf.Max(OnlineCountdownInformation.i.competitorScore, info.score);
             OnlineCountdownSceneController.instance.scoreView.setCompetitorScore(OnlineCountdownInformation.i.competitorScore);
 
             // scoreID 1 marks a headshot, and each such update adds one.

@@ -82,7 +82,7 @@ public class OnlineFriendCountdownSceneController : MonoBehaviour {
             return;
         }
 
-        Transform playerNormal = (Transform)Instantiate(playerPrefab, playerPrefab.parent, false);
+        Transform playerNormal = Instantiate(playerPrefab, playerPrefab.parent, false);
         playerNormal.SetSiblingIndex(playerPrefab.GetSiblingIndex());
         StickmanUpdater newStickmanUpdater = playerNormal.GetComponentInChildren<StickmanUpdater>(true);
 

@@ -462,9 +462,7 @@ public class OnlineFriendSurvivalSceneController : MonoBehaviour
     {
         foreach(AutomaticSpawnController spawner in FindObjectsOfType<AutomaticSpawnController>())
         {
-            bool stickmanSuperHealthResult = spawner.superHealth();
-
-            if (stickmanSuperHealthResult)
+            if (spawner.superHealth())
                 break;
         }
     }

@@ -10,8 +10,6 @@ public class OnlineGameplayReconnectController : MonoBehaviour
 
     public static OnlineGameplayReconnectController ShowPopup()
     {
-        OnlineGameplayReconnectController prefab = UniGOFunc.InstantiatePopupAdsSize<OnlineGameplayReconnectController>("Reconnect Popup");
-
-        return prefab;
+        return UniGOFunc.InstantiatePopupAdsSize<OnlineGameplayReconnectController>("Reconnect Popup");
     }
 }

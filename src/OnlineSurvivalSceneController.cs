@@ -176,7 +176,7 @@ public class OnlineSurvivalSceneController : MonoBehaviour
         // Server hit code: 1 for a headshot, else 0, the same codes as playerHealthChange.
         byte hit_type = 0;
         if (archer.lastHitHeadshot)
-            hit_type = (byte)1;
+            hit_type = 1;
         serverCommunicate.playerTotalScore(realScore, hit_type);
         playerLoading.ResetCount();
 
@@ -255,8 +255,7 @@ public class OnlineSurvivalSceneController : MonoBehaviour
                 // (i-1)*30, because p1+15 is at most 44. Built once per instance.
                 _rewardScorePoints = new int[51];
                 _rewardScorePoints[0] = -1;
-                int point = UnityEngine.Random.Range(11, 30);
-                _rewardScorePoints[1] = point;
+                _rewardScorePoints[1] = UnityEngine.Random.Range(11, 30);
                 for (int i = 2; i < _rewardScorePoints.Length; i++)
                 {
                     _rewardScorePoints[i] = UnityEngine.Random.Range(Mathf.Max(_rewardScorePoints[1] + 15, (i - 1) * 30), i * 30);

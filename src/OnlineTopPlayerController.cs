@@ -50,7 +50,6 @@ public class OnlineTopPlayerController : MonoBehaviour
         }
     }
 
-    static Action awz;
     Action release = () => { };
 
     IEnumerator updateContent(FOnTopPlayer.PlayerList info)

@@ -40,7 +40,7 @@ public class OnlineTopPlayerItemController : MonoBehaviour
 		this.info = info;
 
 		// rank is zero-based, so it is shown plus one: rank 0 displays "1".
-		number.text = string.Empty + (info.rank + 1).ToString();
+		number.text = (info.rank + 1).ToString();
 		// Names longer than maxNameSize are cut to that length plus "...": maxNameSize 8 and
 		// "Alexandria1" gives "Alexandr...".
 		playerName.text = maxNameSize < info.name.Length ? info.name.Substring(0, Mathf.Min(maxNameSize, info.name.Length)) + "..." : info.name;
@@ -59,12 +59,12 @@ public class OnlineTopPlayerItemController : MonoBehaviour
 
 	public void animateRank(int rankFrom, float duration, float delay)
 	{
-		number.text = string.Empty + (rankFrom + 1).ToString();
+		number.text = (rankFrom + 1).ToString();
 		StartCoroutine(UniGOFunc.delayCoroutine(() =>
 		{
 			TweenAction action = TweenAction.addTweenAction(gameObject, (value) =>
 			{
-				number.text = string.Empty + Mathf.RoundToInt(value).ToString();
+				number.text = Mathf.RoundToInt(value).ToString();
 			}, new Vector2(rankFrom + 1, info.rank + 1), duration, null).ignoreTimeScale(true);
 
 			action.clampDeltaTime = 0.03f;

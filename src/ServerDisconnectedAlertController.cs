@@ -15,8 +15,7 @@ public class ServerDisconnectedAlertController : MonoBehaviour
 
     public static ServerDisconnectedAlertController ShowPopup()
 	{
-        ServerDisconnectedAlertController alert = UniGOFunc.InstantiatePopupAdsSize<ServerDisconnectedAlertController>("Server Disconnected Alert");
-        return alert;
+        return UniGOFunc.InstantiatePopupAdsSize<ServerDisconnectedAlertController>("Server Disconnected Alert");
 	}
 
 	public void ButtonClicked()
