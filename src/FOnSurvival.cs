@@ -41,16 +41,16 @@ public static class FOnSurvival {
 	) {
 		float realTime = Mathf.Max(Time.realtimeSinceStartup - OnlineLoadingCommunicate.pairedInformation.pairedRealTime, 0);
 
-		//1Sync with the other side
+		// Sync with the other side
 		onStart(new SurvivalStartInformation{	latency = Mathf.Max((float)OnlineLoadingCommunicate.pairedInformation.lagTime + realTime -	OnlineLoadingCommunicate.loadSceneDelayStandardTime, 0)});
 
-		//2Send data to each other
+		// Send data to each other
 		playerTotalScore += (info)	=> { OnlineCommunicateGameplayController.i.PutScore(info.score, info.scoreID); };
 		playerHealth += (info)		=> { OnlineCommunicateGameplayController.i.Behit(info.healthChangeType, info.currentHealth); };
 		playerItem += (info)		=> { OnlineCommunicateGameplayController.i.Usingitem(info.itemID, info.health); };
 
 
-		//3Receive competitor information
+		// Receive competitor information
 		OCAction<int, byte>							receiveScore				= new OCAction<int, byte>{							obj = receiveObject, action = (score, scoreID)							=>	{ competitorTotalScore.Invoke(new PlayerAddScoreInformation{score = score, scoreID = scoreID});	}};			
 		OnlineCommunicateGameplayController.i.onDoneGetScore.Add(receiveScore);
 
@@ -61,11 +61,11 @@ public static class FOnSurvival {
 		OnlineCommunicateGameplayController.i.onDoneUsingItemSupportEnemy.Add(receiveEnemeUseItem);
 
 
-		//4Game Over
+		// Game Over
 		OCAction<OnlineCommunicateGameplayController.GameOverInformation>	 receiveFinish = new OCAction<OnlineCommunicateGameplayController.GameOverInformation>{	obj = receiveObject, action = (gameOverType)	=> { onFinish.Invoke(new SurvivalFinishInformation{gameOverType = gameOverType}); }};
 		OnlineCommunicateGameplayController.i.onGameOver.Add(receiveFinish);
 
-		//5When leaving the game
+		// When leaving the game
 		Action											releaseConnection				=	() => {
 			OnlineCommunicateGameplayController.i.onDoneGetScore.Remove(receiveScore);
 			OnlineCommunicateGameplayController.i.onDoneBeHit.Remove(receiveEnemyBeHit);

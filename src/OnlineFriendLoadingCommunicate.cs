@@ -51,7 +51,7 @@ public class OnlineFriendLoadingCommunicate : MonoBehaviour
                 lagTime = info.lagTime
             };
 
-            if (OnlineLoadingCommunicate.mode == 1)
+            if (OnlineLoadingCommunicate.mode == OnlineLoadingCommunicate.GameMode.countdown)
                 OnlineSceneManager.loadFriendPlayCountdown();
             else
                 OnlineSceneManager.loadFriendPlaySurvival();

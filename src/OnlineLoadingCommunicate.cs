@@ -49,7 +49,7 @@ public class OnlineLoadingCommunicate : MonoBehaviour
             betCoin = UniversalFunc.Min(betCoin, GamePref.getCoin());
             GamePref.addCoin(-betCoin);
 
-            if (mode == 1)
+            if (mode == GameMode.countdown)
                 OnlineSceneManager.loadCountdown();
             else
                 OnlineSceneManager.loadSurvival();
